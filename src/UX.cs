@@ -5,6 +5,8 @@ using System.Windows;
 using System.Windows.Threading;
 using Octane.Utils;
 
+[assembly: BootstrapperApplication(typeof(Octane.UX))]
+
 namespace Octane {
     public class UX : BootstrapperApplication {
         public static Model Model { get; private set; }
