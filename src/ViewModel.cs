@@ -470,6 +470,7 @@ namespace Octane
             UX.Model.Bootstrapper.ApplyComplete += new EventHandler<Microsoft.Tools.WindowsInstallerXml.Bootstrapper.ApplyCompleteEventArgs>(this.ApplyComplete);
             UX.Model.Bootstrapper.Progress += new EventHandler<Microsoft.Tools.WindowsInstallerXml.Bootstrapper.ProgressEventArgs>(this.ProgressChanged);
             UX.Model.Bootstrapper.DetectPackageComplete += new EventHandler<Microsoft.Tools.WindowsInstallerXml.Bootstrapper.DetectPackageCompleteEventArgs>(this.DetectPackageCompleted);
+            UX.Model.Bootstrapper.ExecuteBegin += new EventHandler<Microsoft.Tools.WindowsInstallerXml.Bootstrapper.ExecuteBeginEventArgs>(this.Bootstrapper_ExecuteBegin);
         }
 
         private void Bootstrapper_ExecuteBegin( object sender, Microsoft.Tools.WindowsInstallerXml.Bootstrapper.ExecuteBeginEventArgs e)
@@ -592,7 +593,7 @@ namespace Octane
                     // On Windows 8 and later, and for repair or uninstall, this package is always
                     // skipped. In the remaining case it is skipped only when the registry already
                     // reports a CurrentVersion under UX.RegistryFlashLocation.
-                    if (UX.WinVersion >= UX.WinVersionType.Win8 || ProgressType != ProgressType.Installing)
+                    if (UX.WinVersion >= WindowsVersion.Win8 || ProgressType != ProgressType.Installing)
                     {
                         e.State = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.RequestState.None; //Skip
                     }
@@ -707,6 +708,7 @@ namespace Octane
 
         private void ApplyComplete(object sender, Microsoft.Tools.WindowsInstallerXml.Bootstrapper.ApplyCompleteEventArgs e)
         {
+            UX.Model.Result = e.Status;
             // A cancelled apply already has its screen shown by CancelInstallation, so nothing
             // more is done here.
             if (e.Result == Microsoft.Tools.WindowsInstallerXml.Bootstrapper.Result.Cancel)
