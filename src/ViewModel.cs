@@ -452,6 +452,7 @@ namespace Octane
                 System.IO.Directory.CreateDirectory(pluginDirectory);
             }
             Instance = _Instance;
+            Notx64System = !Environment.Is64BitOperatingSystem;
 
             // When another instance is already installing, only the error screen is shown. No
             // engine events are hooked, so this window cannot plan or apply anything.
