@@ -1,5 +1,6 @@
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using System;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
@@ -44,6 +45,10 @@ namespace Octane {
                     View.Show();
                 } catch (Exception e) {
                     MessageBox.Show(e.ToString());
+                    // With no window to close, the dispatcher is ended here and the engine is
+                    // handed the failure.
+                    Model.Result = Marshal.GetHRForException(e);
+                    Dispatcher.BeginInvokeShutdown(DispatcherPriority.Normal);
                 }
 
                 // Blocks until the dispatcher shuts down; only then is Model.Result handed to the

@@ -854,7 +854,8 @@ namespace Octane
         {
             // Resuming goes back to the progress page while an apply runs. It also does so when no
             // earlier page is recorded. Otherwise it returns to the page shown before the confirm
-            // dialog.
+            // dialog. Either way the close button asks for confirmation again.
+            CancelConfirmShown = false;
             if (State == InstallationState.Applying || Instance.Trans.PreviousPage == null)
             {
                 ShowProgress(TransitionType.Fade);
@@ -943,8 +944,8 @@ namespace Octane
                             lock (Sync)
                             {
                                 // CancelConfirmShown stops repeated close clicks from stacking
-                                // confirm pages. ShowPrevious clears it again when the user
-                                // resumes.
+                                // confirm pages. ResumeInstallation clears it again when the
+                                // user resumes.
                                 if (CancelConfirmShown)
                                 {
                                     return;
