@@ -1,6 +1,4 @@
 using System.Windows.Controls;
-using Octane.Enums;
-using ProgressType = Octane.Enums.ProgressType;
 
 namespace Octane.Screens {
     /// <summary>

@@ -1,8 +1,4 @@
-using System.Windows;
 using System.Windows.Controls;
-using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
-using Button = System.Windows.Controls.Button;
-using TextBox = System.Windows.Controls.TextBox;
 
 namespace Octane.Screens {
     /// <summary>
