@@ -602,12 +602,12 @@ namespace Octane
                     {
                         try
                         {
-                            using (Microsoft.Win32.RegistryKey RegBrain = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(UX.RegistryFlashLocation))
+                            using (Microsoft.Win32.RegistryKey flashKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(UX.RegistryFlashLocation))
                             {
-                                if (RegBrain != null)
+                                if (flashKey != null)
                                 {
-                                    var Flashver = RegBrain.GetValue("CurrentVersion");
-                                    if (Flashver != null)
+                                    var flashVersion = flashKey.GetValue("CurrentVersion");
+                                    if (flashVersion != null)
                                     {
                                         e.State = Microsoft.Tools.WindowsInstallerXml.Bootstrapper.RequestState.None; //Skip
                                     }
