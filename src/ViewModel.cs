@@ -422,7 +422,7 @@ namespace Octane
                     delegate
                     {
                         IsRepair = false;
-                        ShowUninstalConfirm();
+                        ShowUninstallConfirm();
                     });
             }
         }
@@ -435,7 +435,7 @@ namespace Octane
                     delegate
                     {
                         IsRepair = true;
-                        ShowUninstalConfirm();
+                        ShowUninstallConfirm();
                     });
             }
         }
@@ -1058,7 +1058,7 @@ namespace Octane
             Instance.Trans.ShowPage(_Error);
         }
 
-        private void ShowUninstalConfirm()
+        private void ShowUninstallConfirm()
         {
             Instance.Trans.TransitionType = Octane.Transitions.TransitionType.Fade;
             if (_UninstallConfirm == null)
