@@ -35,11 +35,7 @@ namespace Octane
             {
                 string productVersion = UX.Model.Engine.StringVariables["ProductVersion"];
                 string[] splitVersion = productVersion.Split('.');
-                string b = "Beta " + splitVersion[0] + "." + splitVersion[1] + "." + splitVersion[2];
-                
-                b += " for SketchUp 2016 x64";
-
-                return b;
+                return "Beta " + splitVersion[0] + "." + splitVersion[1] + "." + splitVersion[2] + " for SketchUp 2016 x64";
             }
         }
 
@@ -786,9 +782,7 @@ namespace Octane
             {
                 // Only the drive root of the chosen folder is checked. Any failure during the
                 // check counts as not enough space.
-                var enoughspace = Octane.Utils.General.IsEnoughSpace(System.IO.Path.GetPathRoot(InstallDirectory));
-                AvailableSpaceError = !enoughspace;
-
+                AvailableSpaceError = !Octane.Utils.General.IsEnoughSpace(System.IO.Path.GetPathRoot(InstallDirectory));
             }
             catch
             {
@@ -812,11 +806,10 @@ namespace Octane
                 return;
             }
 
-            string sInstallFolder = dlg.SelectedPath;
             // Picking a folder in the dialog clears the no-folder flag. Cancelling the dialog
             // leaves both the flag and the folder as they were.
             NoFolderSelected = false;
-            InstallDirectory = sInstallFolder;
+            InstallDirectory = dlg.SelectedPath;
             RetrySpace();
         }
 
